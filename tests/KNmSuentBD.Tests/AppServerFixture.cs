@@ -9,7 +9,7 @@ namespace KNmSuentBD.Tests
     /// <summary>
     /// Hosts the stand-in app server in-process on a free loopback port and captures what it logs.
     /// </summary>
-    public class AppServerFixture : IDisposable
+    public class AppServerFixture
     {
         public readonly int Port;
         public readonly StringWriter Log = new StringWriter();
@@ -33,7 +33,5 @@ namespace KNmSuentBD.Tests
             host.Close();
             host = AppServer.Program.Open(Port);
         }
-
-        public void Dispose() => host.Abort();
     }
 }

@@ -5,15 +5,11 @@ using Xunit;
 
 namespace KNmSuentBD.Tests
 {
-    public class KNmSuentTests : IClassFixture<AppServerFixture>
+    public class KNmSuentTests
     {
-        readonly AppServerFixture server;
-
-        public KNmSuentTests(AppServerFixture server)
-        {
-            this.server = server;
-            server.Log.GetStringBuilder().Clear();
-        }
+        // A host for each test, left open: Mono's listener loses a client that connects while it
+        // closes an earlier session, and closing a host can crash the process.
+        readonly AppServerFixture server = new AppServerFixture();
 
         KNmSuent Connect(bool login = true)
         {
@@ -161,7 +157,7 @@ namespace KNmSuentBD.Tests
         [Fact]
         public void Dispose_ClosesTheChannel()
         {
-            using var client = Connect();
+            var client = Connect();
             client.Dispose();
 
             Assert.Throws<COMException>(() => client.BuscarFechaServidor());
