@@ -13,7 +13,7 @@ namespace Example
         {
             var server = new KNmSuent();
             server.Set_Appserver(args[0], args[1]);
-            if (server.ProgramLogin(new object[] { args[2], args[3] }, out object login, out string error) == 1)
+            if (server.ProgramLogin(new object[] { args[2], args[3] }, out _, out string error) == 1)
             {
                 Console.WriteLine(error);
                 return 1;
