@@ -349,13 +349,15 @@ namespace KNmSuentBD
         #region "IKNmSuent"
 
         /// <summary>
-        /// Replaces com without closing the previous channel, and records the arguments for later
-        /// reconnects.
+        /// Aborts the previous channel, which may be faulted, before replacing com, and records the
+        /// arguments for later reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
@@ -379,17 +381,17 @@ namespace KNmSuentBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // A connection failure or timeout is returned as 0 with the message in p_txtError
-                // rather than thrown, so the caller must check p_txtError.
+                // A connection failure or timeout is returned as a failed login (1) with the
+                // message in p_txtError rather than thrown.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             //error no identificado
             catch (Exception e)
