@@ -10,7 +10,7 @@ namespace KNmSuentBD
         /// <summary>
         /// Must be called first: it creates the server channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Stores the login data for automatic re-login; a return of 1 means the login failed.
         /// </summary>

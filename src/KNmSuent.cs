@@ -322,7 +322,7 @@ namespace KNmSuentBD
         {
             // A new channel is needed because the contract requires a WCF session, so the old
             // channel cannot be reused after a fault.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // A login result of 1 is treated as failure, and g_Txterror becomes the COMException
             // text.
@@ -341,10 +341,10 @@ namespace KNmSuentBD
         private string g_Txterror;
 
         /// <summary>
-        /// Address values kept by Set_Appserver so InicializaServer can rebuild the channel.
+        /// Host and port kept by Set_Appserver so InicializaServer can rebuild the channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         #region "IKNmSuent"
 
@@ -352,13 +352,13 @@ namespace KNmSuentBD
         /// Aborts the previous channel, which may be faulted, before replacing com, and records the
         /// arguments for later reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(host, port).Channel;
         }
 
         /// <summary>
