@@ -402,24 +402,24 @@ namespace KNmSuentBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] tmpcmp;
+            object[] dataIn;
             int rpt;
 
             // DBNull becomes a one-element array holding ""; any other non-array input fails the
             // cast outside the try block.
             if (pDataIN is DBNull)
             {
-                tmpcmp = new object[1];
-                tmpcmp[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }
             else
             {
-                tmpcmp = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
 
             try
             {
-                rpt = com.Generic(tmpcmp, out object[] o);
+                rpt = com.Generic(dataIn, out object[] o);
                 pDataOUT = o;
                 return rpt;
             }
@@ -511,8 +511,7 @@ namespace KNmSuentBD
             {
                 // The cast sits inside the try, so a non-array input reaches the generic handler
                 // and becomes a COMException that includes the type name.
-                object[] tmpcmp = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(tmpcmp, pStParams, pStTipUsua, pStCodUsua, out object[] o);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] o);
                 pDataOUT = o;
             }
             catch (System.ServiceModel.FaultException e)
@@ -543,9 +542,7 @@ namespace KNmSuentBD
         {
             try
             {
-                object[] tmpcmp = (object[])pDataIN;
-                int rpt = com.GenerarRMT(tmpcmp);
-                return rpt;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -575,8 +572,7 @@ namespace KNmSuentBD
         {
             try
             {
-                object[] tmpcmp = (object[])pDataIN;
-                com.AsignaEmpresa(tmpcmp);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -606,8 +602,7 @@ namespace KNmSuentBD
         {
             try
             {
-                object[] tmpcmp = (object[])pDataIN;
-                int rpt = com.EjecutarSQL(tmpcmp, out object[] o, out pStError);
+                int rpt = com.EjecutarSQL((object[])pDataIN, out object[] o, out pStError);
                 pDataOUT = o;
                 return rpt;
             }
@@ -620,12 +615,10 @@ namespace KNmSuentBD
             -------------------------------------------------------*/
             catch (System.ServiceModel.CommunicationException e)
             {
-                // Re-login and retry once. pDataIN is cast again because the tmpcmp from the try
-                // block is out of scope here.
+                // Re-login and retry once.
                 InicializaServer();
 
-                object[] tmpcmp = (object[])pDataIN;
-                int rpt = com.EjecutarSQL(tmpcmp, out object[] o, out pStError);
+                int rpt = com.EjecutarSQL((object[])pDataIN, out object[] o, out pStError);
                 pDataOUT = o;
                 return rpt;
             }
@@ -633,8 +626,7 @@ namespace KNmSuentBD
             {
                 InicializaServer();
 
-                object[] tmpcmp = (object[])pDataIN;
-                int rpt = com.EjecutarSQL(tmpcmp, out object[] o, out pStError);
+                int rpt = com.EjecutarSQL((object[])pDataIN, out object[] o, out pStError);
                 pDataOUT = o;
                 return rpt;
             }
