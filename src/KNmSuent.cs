@@ -98,7 +98,7 @@ namespace KNmSuentBD
             Object[] TmpPrms;
             // Any non-array value is wrapped, for example 5 becomes new object[] { 5 }, so the
             // contract's ref object[] always gets an array.
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is Object[])
                 TmpPrms = (Object[])Params;
             else
             {
